@@ -68,6 +68,11 @@ namespace AS3006
         private System.Windows.Forms.Button btTest;
         private System.Windows.Forms.Timer tmrRx1;
 
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
@@ -215,6 +220,7 @@ namespace AS3006
             this.comboCOMPuertoSerie.Size = new System.Drawing.Size(72, 22);
             this.comboCOMPuertoSerie.TabIndex = 19;
             this.comboCOMPuertoSerie.Text = "COM5";
+            this.comboCOMPuertoSerie.MouseDown += new System.Windows.Forms.MouseEventHandler(this.comboCOMPuertoSerie_MouseDown);
 
             this.label1.AutoSize = true;
             this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F);
@@ -784,6 +790,74 @@ namespace AS3006
 			System.GC.KeepAlive(this);
         }
 
+        // Sends the frame of that function and returns the data of the board's reply of the same
+        // function, or null when the port is not open or no valid reply came.
+        private string  ConsultarPlaca(byte funcion, string datos)
+        {
+            string respuesta = null;
+			
+			if (ComprobarPuertoSerie() == true)
+			{
+				WriteLineSerialConExceptions(Module1.MBArmarTrama(funcion, datos));
+				respuesta = Module1.MBLeerDatos(ReadLineSerialConExceptions(1500), funcion);
+			};
+			System.GC.KeepAlive(this);
+            return respuesta;
+        }
+
+        private void  btnLeer_Click(object sender, System.EventArgs e)
+        {
+            string[] campos = null;
+			string datos = ConsultarPlaca(0x81, "");
+			
+			if (datos != null)
+			{
+				campos = datos.Split(';');
+			};
+			if ((campos == null) || (campos.Length != 9))
+			{
+				System.Windows.Forms.MessageBox.Show("La placa no responde.", "Leer CFG", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+			}
+			else
+			{
+				this.txtIdent.Text = campos[0];
+				this.cbApn.Text = campos[1];
+				this.cbUrl.Text = campos[2];
+				this.cbPort.Text = campos[3];
+				this.cbEquipo.SelectedIndex = int.Parse(campos[4]);
+				this.txtBaud.Text = campos[5];
+				this.txtT0.Text = campos[6];
+				this.txtVentana.Text = campos[7];
+				this.lblFirmware.Text = "Firmware: " + campos[8];
+				this.gbConfig.Enabled = true;
+				this.gbSignal.Enabled = true;
+			};
+			System.GC.KeepAlive(this);
+        }
+
+        private void  btnEscribir_Click(object sender, System.EventArgs e)
+        {
+            string cadena = txtIdent.Text + ";" + cbApn.Text + ";" + cbUrl.Text + ";" + cbPort.Text + ";" + cbEquipo.SelectedIndex + ";" + txtBaud.Text + ";" + txtT0.Text + ";" + txtVentana.Text;
+			
+			if (ConsultarPlaca(0x82, cadena) == null)
+			{
+				System.Windows.Forms.MessageBox.Show("La placa no responde.", "Escribir CFG", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+			};
+			System.GC.KeepAlive(this);
+        }
+
+        private void  timer1_Tick(object sender, System.EventArgs e)
+        {
+            string senal = ConsultarPlaca(0x83, "");
+			
+			if (senal == null)
+			{
+				senal = " --";
+			};
+			this.lblSignal.Text = senal;
+			System.GC.KeepAlive(this);
+        }
+
         private void  btnSalir_Click(object sender, System.EventArgs e)
         {
             string cadena = default(string);
@@ -876,6 +950,82 @@ namespace AS3006
             tmrTx.Enabled = false;
 			tmrRx.Enabled = false;
 			System.GC.KeepAlive(this);
+        }
+
+        // Text that tmrTx still has to write, one character a tick.
+        private string pendienteTx = "";
+
+        // Shows the command in tbComando and queues it, with its CR, for tmrTx.
+        private void  EnviarComando(string comando)
+        {
+            tbComando.Text = comando;
+			pendienteTx = pendienteTx + comando + '\r';
+			tmrTx.Enabled = true;
+			System.GC.KeepAlive(this);
+        }
+
+        private void  tmrTx_Tick(object sender, System.EventArgs e)
+        {
+            if (pendienteTx.Length != 0)
+			{
+				try
+				{
+					serialPort1.Write(pendienteTx.Substring(0, 1));
+				}
+				catch ( System.Exception)
+				{
+					serialPort1.Close();
+				};
+				pendienteTx = pendienteTx.Substring(1);
+			};
+			if (pendienteTx.Length == 0)
+			{
+				tmrTx.Enabled = false;
+			};
+			System.GC.KeepAlive(this);
+        }
+
+        private void  bComando_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando(tbComando.Text);
+        }
+
+        private void  btnRegQry_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando("AT+CREG?");
+        }
+
+        private void  btnCsqQry_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando("AT+CSQ");
+        }
+
+        private void  btnCallQry_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando("AT+MIPCALL?");
+        }
+
+        private void  btnSrvQry_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando("AT+MIPOPEN?");
+        }
+
+        private void  btnCall_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando("AT+MIPCALL=1,\"" + cbApn.Text + "\"");
+        }
+
+        private void  btnSrv_Click(object sender, System.EventArgs e)
+        {
+            EnviarComando("AT+MIPOPEN=1,0,\"" + cbUrl.Text + "\"," + cbPort.Text + ",0");
+        }
+
+        private void  btTest_Click(object sender, System.EventArgs e)
+        {
+            string hex = System.BitConverter.ToString(System.Text.Encoding.ASCII.GetBytes(txtIdent.Text)).Replace("-", "");
+			
+			EnviarComando("AT+MIPSEND=1,\"" + hex + "\"");
+			EnviarComando("AT+MIPPUSH=1");
         }
 
         private void  Form1_Load(object sender, System.EventArgs e)
