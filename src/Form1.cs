@@ -898,8 +898,8 @@ namespace AS3006
                 // The port is closed first so it is reopened fresh, with the current settings.
                 serialPort1.Close();
                 ComprobarPuertoSerie();
-                WriteLineSerialConExceptions(str);
-                tmrRx.Enabled = true;
+                // tmrRx reads the port, so it runs only when the frame went out on an open port.
+                tmrRx.Enabled = WriteLineSerialConExceptions(str);
                 Module1.bc = 1;
                 tbTerm.Clear();
             }
@@ -934,9 +934,11 @@ namespace AS3006
 						char avance = '\n';
 						tbTerm.AppendText(avance.ToString());
 					}
-					
-					ch = (char)byNum;
-					tbTerm.Text = string.Concat(tbTerm.Text, ch.ToString());
+					else
+					{
+						ch = (char)byNum;
+						tbTerm.Text = string.Concat(tbTerm.Text, ch.ToString());
+					};
 				} while (serialPort1.BytesToRead != 0);
 			};
 			

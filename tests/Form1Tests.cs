@@ -165,7 +165,18 @@ public class Form1Tests : IDisposable
         Form1 formulario = NuevoFormulario();
         IniciarTerminal(formulario);
         Control<TextBox>(formulario, "tbComando").Text = "AT+CSQ";
-        Terminal(formulario, "bComando", "+CSQ: 23,99\r\n\r\nOK");
+        Terminal(formulario, "bComando", "+CSQ: 23,99\r\n\nOK");
+    }
+
+    [Fact]
+    public void IniciarOnAPortThatDoesNotOpenLeavesTheTerminalIdle()
+    {
+        Form1 formulario = NuevoFormulario();
+        Control<ComboBox>(formulario, "comboCOMPuertoSerie").Text = Path.Combine(carpeta, "ninguna");
+        IniciarTerminal(formulario);
+        // A tick of tmrRx on the closed port would throw out of DoEvents here.
+        var reloj = Stopwatch.StartNew();
+        Esperar(() => reloj.ElapsedMilliseconds > 1200);
     }
 
     [Fact]
