@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO.Ports;
-using System.Runtime.InteropServices;
 
 using System.Threading;
 
@@ -634,7 +633,6 @@ namespace AS3006
 			{
 				contenedor.Dispose();
 			};
-			System.GC.KeepAlive(this);
         }
 
         private void  cbEquipo_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -649,10 +647,8 @@ namespace AS3006
 			{
 				this.txtBaud.Text = "115200";
 			};
-			System.GC.KeepAlive(this);
         }
 
-        [return:MarshalAs(UnmanagedType.U1)]
         private bool  WriteLineSerialConExceptions(string cadena)
         {
 			try
@@ -668,7 +664,6 @@ namespace AS3006
 				serialPort1.Close();
 				return false;
 			};
-			System.GC.KeepAlive(this);
             return true;
         }
 
@@ -694,21 +689,17 @@ namespace AS3006
 			{
 				if (Module1.MBChequearLRC(linea) == false)
 				{
-					System.GC.KeepAlive(this);
-                    return "";
+					return "";
 				}
 				
-				System.GC.KeepAlive(this);
-                return linea;
+				return linea;
 			}
 			catch ( System.Exception)
 			{
-				System.GC.KeepAlive(this);
-                return "";
+				return "";
 			};
         }
 
-        [return:MarshalAs(UnmanagedType.U1)]
         private bool  ComprobarPuertoSerie()
         {
             // Baud and timeout go back to 19200 and 1500 ms only when the port name changes,
@@ -750,7 +741,6 @@ namespace AS3006
 			};
 			Module1.bh = 0;
 			bool ret=serialPort1.IsOpen;
-			System.GC.KeepAlive(this);
             return ret;
         }
 
@@ -772,7 +762,6 @@ namespace AS3006
 			{
 				this.comboCOMPuertoSerie.Items.Add(puertos[i]);
 			};
-			System.GC.KeepAlive(this);
         }
 
         private void  btnSignal_Click(object sender, System.EventArgs e)
@@ -787,7 +776,6 @@ namespace AS3006
 				this.timer1.Enabled = true;
 				this.btnSignal.Text = "DETENER";
 			};
-			System.GC.KeepAlive(this);
         }
 
         // Sends the frame of that function and returns the data of the board's reply of the same
@@ -801,7 +789,6 @@ namespace AS3006
 				WriteLineSerialConExceptions(Module1.MBArmarTrama(funcion, datos));
 				respuesta = Module1.MBLeerDatos(ReadLineSerialConExceptions(1500), funcion);
 			};
-			System.GC.KeepAlive(this);
             return respuesta;
         }
 
@@ -832,7 +819,6 @@ namespace AS3006
 				this.gbConfig.Enabled = true;
 				this.gbSignal.Enabled = true;
 			};
-			System.GC.KeepAlive(this);
         }
 
         private void  btnEscribir_Click(object sender, System.EventArgs e)
@@ -843,7 +829,6 @@ namespace AS3006
 			{
 				System.Windows.Forms.MessageBox.Show("La placa no responde.", "Escribir CFG", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
 			};
-			System.GC.KeepAlive(this);
         }
 
         private void  timer1_Tick(object sender, System.EventArgs e)
@@ -855,7 +840,6 @@ namespace AS3006
 				senal = " --";
 			};
 			this.lblSignal.Text = senal;
-			System.GC.KeepAlive(this);
         }
 
         private void  btnSalir_Click(object sender, System.EventArgs e)
@@ -888,7 +872,6 @@ namespace AS3006
 				System.Windows.Forms.Application.Exit();
 			};
 			
-			System.GC.KeepAlive(this);
         }
 
         private void btnG24_Click(object sender, System.EventArgs e)
@@ -903,7 +886,6 @@ namespace AS3006
                 Module1.bc = 1;
                 tbTerm.Clear();
             }
-            System.GC.KeepAlive(this);
         }
 
         private void  tmrRx_Tick(object sender, System.EventArgs e)
@@ -942,7 +924,6 @@ namespace AS3006
 				} while (serialPort1.BytesToRead != 0);
 			};
 			
-			System.GC.KeepAlive(this);
         }
 
         private void  tabPage2_Leave(object sender, System.EventArgs e)
@@ -951,7 +932,6 @@ namespace AS3006
             // other tab expect.
             tmrTx.Enabled = false;
 			tmrRx.Enabled = false;
-			System.GC.KeepAlive(this);
         }
 
         // Text that tmrTx still has to write, one character a tick.
@@ -963,7 +943,6 @@ namespace AS3006
             tbComando.Text = comando;
 			pendienteTx = pendienteTx + comando + '\r';
 			tmrTx.Enabled = true;
-			System.GC.KeepAlive(this);
         }
 
         private void  tmrTx_Tick(object sender, System.EventArgs e)
@@ -984,7 +963,6 @@ namespace AS3006
 			{
 				tmrTx.Enabled = false;
 			};
-			System.GC.KeepAlive(this);
         }
 
         private void  bComando_Click(object sender, System.EventArgs e)
@@ -1040,7 +1018,7 @@ namespace AS3006
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void  Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void  Dispose(bool A_0)
         {
             if (A_0)
 			{
