@@ -614,7 +614,7 @@ namespace AS3006
             this.ResumeLayout(false);
         }
 
-        private void  ep()
+        private void  LiberarRecursos()
         {
             System.ComponentModel.IContainer contenedor;
 			System.EventArgs e = default(System.EventArgs);
@@ -622,7 +622,7 @@ namespace AS3006
 			
 			// The closing frame is sent before the port is closed and the container disposed,
 			// because btnSalir_Click needs an open port. Application.Exit inside it leads back
-			// here, and the Module1.bb check is what stops a second run.
+			// here, and the Module1.saliendo check is what stops a second run.
 			btnSalir_Click(this, e);
 			if (this.serialPort1.IsOpen)
 			{
@@ -850,11 +850,11 @@ namespace AS3006
 			cadena = cadena + '\r';
 			cadena = cadena + '\n';
 			serialPort1.ReadTimeout = 250;
-			// Module1.bb is set before the loop, so once set here, any later call skips the
+			// Module1.saliendo is set before the loop, so once set here, any later call skips the
 			// send-and-exit block.
-			if (Module1.bb == false)
+			if (Module1.saliendo == false)
 			{
-				Module1.bb = true;
+				Module1.saliendo = true;
 				int intentos = 0;
 				// The frame is sent at most three times, and replies are ignored. If the port
 				// cannot be opened, the loop never runs and the program still exits.
@@ -1018,14 +1018,14 @@ namespace AS3006
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void  Dispose(bool A_0)
+        protected override void  Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
 			{
 				
 				try
 				{
-					ep();
+					LiberarRecursos();
                 }
 				finally
 				{

@@ -33,7 +33,7 @@ public class Form1Tests : IDisposable
         placa.BeginOutputReadLine();
         Esperar(() => File.Exists(link));
         // The exit frame is sent once per run; each test is a run of its own.
-        Module1.bb = false;
+        Module1.saliendo = false;
     }
 
     public void Dispose()
