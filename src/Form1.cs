@@ -616,22 +616,17 @@ namespace AS3006
 
         private void  LiberarRecursos()
         {
-            System.ComponentModel.IContainer contenedor;
-			System.EventArgs e = default(System.EventArgs);
-			
-			
-			// The closing frame is sent before the port is closed and the container disposed,
+            // The closing frame is sent before the port is closed and the container disposed,
 			// because btnSalir_Click needs an open port. Application.Exit inside it leads back
 			// here, and the Module1.saliendo check is what stops a second run.
-			btnSalir_Click(this, e);
+			btnSalir_Click(this, System.EventArgs.Empty);
 			if (this.serialPort1.IsOpen)
 			{
 				this.serialPort1.Close();
 			};
-			contenedor = this.components;
-			if (contenedor != null)
+			if (this.components != null)
 			{
-				contenedor.Dispose();
+				this.components.Dispose();
 			};
         }
 
@@ -715,8 +710,6 @@ namespace AS3006
 					}
 					catch ( System.Exception)
 					{
-						{
-						}
 					};
 				};
 				serialPort1.PortName = comboCOMPuertoSerie.Text;
@@ -735,13 +728,10 @@ namespace AS3006
 				}
 				catch ( System.Exception)
 				{
-					{
-					}
 				};
 			};
 			Module1.bh = 0;
-			bool ret=serialPort1.IsOpen;
-            return ret;
+            return serialPort1.IsOpen;
         }
 
         private void  comboCOMPuertoSerie_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -844,11 +834,8 @@ namespace AS3006
 
         private void  btnSalir_Click(object sender, System.EventArgs e)
         {
-            string cadena = default(string);
+            string cadena = ":00847C\r\n";
 			
-			cadena = ":00847C";
-			cadena = cadena + '\r';
-			cadena = cadena + '\n';
 			serialPort1.ReadTimeout = 250;
 			// Module1.saliendo is set before the loop, so once set here, any later call skips the
 			// send-and-exit block.
@@ -871,28 +858,22 @@ namespace AS3006
 				};
 				System.Windows.Forms.Application.Exit();
 			};
-			
         }
 
         private void btnG24_Click(object sender, System.EventArgs e)
         {
-            {
-                string str = ":1111111";
-                // The port is closed first so it is reopened fresh, with the current settings.
-                serialPort1.Close();
-                ComprobarPuertoSerie();
-                // tmrRx reads the port, so it runs only when the frame went out on an open port.
-                tmrRx.Enabled = WriteLineSerialConExceptions(str);
-                Module1.bc = 1;
-                tbTerm.Clear();
-            }
+            // The port is closed first so it is reopened fresh, with the current settings.
+            serialPort1.Close();
+            ComprobarPuertoSerie();
+            // tmrRx reads the port, so it runs only when the frame went out on an open port.
+            tmrRx.Enabled = WriteLineSerialConExceptions(":1111111");
+            Module1.bc = 1;
+            tbTerm.Clear();
         }
 
         private void  tmrRx_Tick(object sender, System.EventArgs e)
         {
-            char ch;
-			int i = default(int);
-			ushort byNum = default(ushort);
+            int caracter;
 			
 			// This is a Windows Forms timer running on the UI thread, so tbTerm can be updated
 			// directly.
@@ -900,30 +881,24 @@ namespace AS3006
 			{
 				do
 				{
-					i = serialPort1.ReadChar();
+					caracter = serialPort1.ReadChar();
 					
 					if (Module1.bc != 0)
 					{
 						// The counter stops at zero instead of wrapping to 255.
 						Module1.bc = (byte)(Module1.bc - 1);
 					};
-					byNum = (ushort)i;
 					
-					if (byNum == 13)
+					if (caracter == '\r')
 					{
-						char retorno = '\r';
-						tbTerm.AppendText(retorno.ToString());
-						char avance = '\n';
-						tbTerm.AppendText(avance.ToString());
+						tbTerm.AppendText("\r\n");
 					}
 					else
 					{
-						ch = (char)byNum;
-						tbTerm.Text = string.Concat(tbTerm.Text, ch.ToString());
+						tbTerm.Text = tbTerm.Text + (char)caracter;
 					};
 				} while (serialPort1.BytesToRead != 0);
 			};
-			
         }
 
         private void  tabPage2_Leave(object sender, System.EventArgs e)
