@@ -623,11 +623,11 @@ namespace AS3006
 			if (this.serialPort1.IsOpen)
 			{
 				this.serialPort1.Close();
-			};
+			}
 			if (this.components != null)
 			{
 				this.components.Dispose();
-			};
+			}
         }
 
         private void  cbEquipo_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -641,7 +641,7 @@ namespace AS3006
 			else if (cbEquipo.SelectedIndex == 0)
 			{
 				this.txtBaud.Text = "115200";
-			};
+			}
         }
 
         private bool  WriteLineSerialConExceptions(string cadena)
@@ -658,7 +658,7 @@ namespace AS3006
 				// On failure the port is closed. The next ComprobarPuertoSerie call reopens it.
 				serialPort1.Close();
 				return false;
-			};
+			}
             return true;
         }
 
@@ -678,7 +678,7 @@ namespace AS3006
 				// A timeout or a failed LRC check both give "", so callers cannot tell them apart.
 				// A timeout also closes the port.
 				return "";
-			};
+			}
 			
 			try
 			{
@@ -692,16 +692,16 @@ namespace AS3006
 			catch ( System.Exception)
 			{
 				return "";
-			};
+			}
         }
 
         private bool  ComprobarPuertoSerie()
         {
             // Baud and timeout go back to 19200 and 1500 ms only when the port name changes,
             // matching the designer defaults.
-            if ((serialPort1.PortName != comboCOMPuertoSerie.Text))
+            if (serialPort1.PortName != comboCOMPuertoSerie.Text)
 			{
-				if ((serialPort1.IsOpen == true))
+				if (serialPort1.IsOpen == true)
 				{
 					
 					try
@@ -710,14 +710,14 @@ namespace AS3006
 					}
 					catch ( System.Exception)
 					{
-					};
-				};
+					}
+				}
 				serialPort1.PortName = comboCOMPuertoSerie.Text;
 				serialPort1.ReadTimeout = 1500;
 				serialPort1.BaudRate = 19200;
-			};
+			}
 			
-			if ((serialPort1.IsOpen == false))
+			if (serialPort1.IsOpen == false)
 			{
 				
 				try
@@ -728,8 +728,8 @@ namespace AS3006
 				}
 				catch ( System.Exception)
 				{
-				};
-			};
+				}
+			}
 			Module1.bh = 0;
             return serialPort1.IsOpen;
         }
@@ -745,13 +745,13 @@ namespace AS3006
 			catch ( System.ComponentModel.Win32Exception ex)
 			{
 				System.Windows.Forms.MessageBox.Show(ex.Message, "Log 4", System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Information);
-			};
+			}
 			
 			this.comboCOMPuertoSerie.Items.Clear();
 			for (int i = 0; i < puertos.Length; i++)
 			{
 				this.comboCOMPuertoSerie.Items.Add(puertos[i]);
-			};
+			}
         }
 
         private void  btnSignal_Click(object sender, System.EventArgs e)
@@ -765,7 +765,7 @@ namespace AS3006
 			{
 				this.timer1.Enabled = true;
 				this.btnSignal.Text = "DETENER";
-			};
+			}
         }
 
         // Sends the frame of that function and returns the data of the board's reply of the same
@@ -778,7 +778,7 @@ namespace AS3006
 			{
 				WriteLineSerialConExceptions(Module1.MBArmarTrama(funcion, datos));
 				respuesta = Module1.MBLeerDatos(ReadLineSerialConExceptions(1500), funcion);
-			};
+			}
             return respuesta;
         }
 
@@ -790,7 +790,7 @@ namespace AS3006
 			if (datos != null)
 			{
 				campos = datos.Split(';');
-			};
+			}
 			if ((campos == null) || (campos.Length != 9))
 			{
 				System.Windows.Forms.MessageBox.Show("La placa no responde.", "Leer CFG", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
@@ -808,7 +808,7 @@ namespace AS3006
 				this.lblFirmware.Text = "Firmware: " + campos[8];
 				this.gbConfig.Enabled = true;
 				this.gbSignal.Enabled = true;
-			};
+			}
         }
 
         private void  btnEscribir_Click(object sender, System.EventArgs e)
@@ -818,7 +818,7 @@ namespace AS3006
 			if (ConsultarPlaca(0x82, cadena) == null)
 			{
 				System.Windows.Forms.MessageBox.Show("La placa no responde.", "Escribir CFG", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-			};
+			}
         }
 
         private void  timer1_Tick(object sender, System.EventArgs e)
@@ -828,7 +828,7 @@ namespace AS3006
 			if (senal == null)
 			{
 				senal = " --";
-			};
+			}
 			this.lblSignal.Text = senal;
         }
 
@@ -851,13 +851,13 @@ namespace AS3006
 					// This overrides the 250 ms set above with 1500 ms for the read.
 					ReadLineSerialConExceptions(1500);
 					intentos = intentos + 1;
-					if ((intentos >= 3))
+					if (intentos >= 3)
 					{
 						break;
-					};
-				};
+					}
+				}
 				System.Windows.Forms.Application.Exit();
-			};
+			}
         }
 
         private void btnG24_Click(object sender, System.EventArgs e)
@@ -887,7 +887,7 @@ namespace AS3006
 					{
 						// The counter stops at zero instead of wrapping to 255.
 						Module1.bc = (byte)(Module1.bc - 1);
-					};
+					}
 					
 					if (caracter == '\r')
 					{
@@ -896,9 +896,9 @@ namespace AS3006
 					else
 					{
 						tbTerm.Text = tbTerm.Text + (char)caracter;
-					};
+					}
 				} while (serialPort1.BytesToRead != 0);
-			};
+			}
         }
 
         private void  tabPage2_Leave(object sender, System.EventArgs e)
@@ -931,13 +931,13 @@ namespace AS3006
 				catch ( System.Exception)
 				{
 					serialPort1.Close();
-				};
+				}
 				pendienteTx = pendienteTx.Substring(1);
-			};
+			}
 			if (pendienteTx.Length == 0)
 			{
 				tmrTx.Enabled = false;
-			};
+			}
         }
 
         private void  bComando_Click(object sender, System.EventArgs e)
@@ -1005,12 +1005,12 @@ namespace AS3006
 				finally
 				{
 					base.Dispose(true);
-				};
+				}
 			}
 			else
 			{
 				base.Dispose(false);
-			};
+			}
         }
     }
 }

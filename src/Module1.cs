@@ -18,12 +18,12 @@ namespace AS3006
             if ((trama.Length == 0) || (trama[0] != ':') || (trama.Length % 2 == 0))
             {
                 return false;
-            };
+            }
             byte suma = 0;
             for (int i = 1; i < trama.Length; i += 2)
             {
                 suma = (byte)(suma + Convert.ToByte(trama.Substring(i, 2), 16));
-            };
+            }
             return (suma == 0);
         }
 
@@ -37,7 +37,7 @@ namespace AS3006
             for (int i = 0; i < bytes.Length - 1; i++)
             {
                 suma = (byte)(suma + bytes[i]);
-            };
+            }
             bytes[bytes.Length - 1] = (byte)(-suma);
             return ":" + BitConverter.ToString(bytes).Replace("-", "") + "\r\n";
         }
@@ -49,12 +49,12 @@ namespace AS3006
             if ((trama.Length < 7) || (Convert.ToByte(trama.Substring(3, 2), 16) != funcion))
             {
                 return null;
-            };
+            }
             StringBuilder datos = new StringBuilder();
             for (int i = 5; i < trama.Length - 2; i += 2)
             {
                 datos.Append((char)Convert.ToByte(trama.Substring(i, 2), 16));
-            };
+            }
             return datos.ToString();
         }
     }
