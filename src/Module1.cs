@@ -5,7 +5,7 @@ namespace AS3006
 {
     public static class Module1
     {
-        // Set once the exit frame has been sent, so it goes out only once.
+        // Set when SALIR starts sending the exit frame, so it goes out only once.
         public static bool saliendo;
         public static byte bh;
         public static byte bc;
